@@ -5,6 +5,7 @@ namespace sigplus_csharp_lcd43_demo
    using System.ComponentModel;
    using System.Windows.Forms;
    using System.Drawing.Imaging;
+   using System.IO;
 
    /// <summary>
    /// Drives the pad through two pages: a consent page with checkbox hotspots 0 to 3, then a
@@ -105,13 +106,13 @@ namespace sigplus_csharp_lcd43_demo
 
          // Files are read from the startup folder. A missing file makes the constructor throw
          // after capture mode is already on.
-         Bitmap B1 = new Bitmap( Application.StartupPath + @"\screen2.bmp");
-         Bitmap B2 = new Bitmap( Application.StartupPath + @"\prescription.bmp");
-         Bitmap B3 = new Bitmap( Application.StartupPath + @"\checkboxes.bmp");
-         Bitmap B4 = new Bitmap( Application.StartupPath + @"\next_clear.bmp");
-         Bitmap B5 = new Bitmap( Application.StartupPath + @"\check.bmp");
-         Bitmap B6 = new Bitmap( Application.StartupPath + @"\topazlogo.bmp");
-         Bitmap B7 = new Bitmap( Application.StartupPath + @"\prescnums.bmp");
+         Bitmap B1 = new Bitmap( Path.Combine( Application.StartupPath, "screen2.bmp" ) );
+         Bitmap B2 = new Bitmap( Path.Combine( Application.StartupPath, "prescription.bmp" ) );
+         Bitmap B3 = new Bitmap( Path.Combine( Application.StartupPath, "checkboxes.bmp" ) );
+         Bitmap B4 = new Bitmap( Path.Combine( Application.StartupPath, "next_clear.bmp" ) );
+         Bitmap B5 = new Bitmap( Path.Combine( Application.StartupPath, "check.bmp" ) );
+         Bitmap B6 = new Bitmap( Path.Combine( Application.StartupPath, "topazlogo.bmp" ) );
+         Bitmap B7 = new Bitmap( Path.Combine( Application.StartupPath, "prescnums.bmp" ) );
 
          // Handles are kept in fields because the pen-down handler redraws these images later.
          screen2 = B1.GetHbitmap();
