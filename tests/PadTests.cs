@@ -17,7 +17,7 @@ public class PadTests : IDisposable
    readonly Form1 form = new Form1();
    readonly AxSigPlus pad;
 
-   public PadTests()
+   static PadTests()
    {
       // Blank art would hide what is drawn: each bitmap gets a black frame at its own size.
       foreach( string file in Directory.GetFiles( Application.StartupPath, "*.bmp" ) )
@@ -33,6 +33,10 @@ public class PadTests : IDisposable
          art.Save( file, System.Drawing.Imaging.ImageFormat.Bmp );
          art.Dispose();
       }
+   }
+
+   public PadTests()
+   {
       form.Show();
       pad = (AxSigPlus)form.Controls["axSigPlus1"];
    }
@@ -101,7 +105,7 @@ public class PadTests : IDisposable
    }
 
    [Fact]
-   public void StartDrawsTheConsentPageAndTakesTaps()
+   public void StartDrawsTheConsentPageAndTurnsTheTabletOn()
    {
       Start();
       Bitmap shown = Shown();
