@@ -200,7 +200,7 @@ namespace sigplus_csharp_lcd43_demo
             axSigPlus1.LCDRefresh( 1, 18, 53, 58, 15);
             axSigPlus1.LCDRefresh( 0,0,0,240,128);
             axSigPlus1.LCDWriteBitmap(0, 2, 10,0, 100, 10, prescription.ToInt32() );
-            axSigPlus1.LCDWriteBitmap(0, 3, 11,10, 237, 69, prescnums.ToInt32() );
+            axSigPlus1.LCDWriteBitmap(0, 3, 10,11, 237, 69, prescnums.ToInt32() );
             axSigPlus1.LCDWriteBitmap(0, 2, 10,64, 130, 40, checkboxes.ToInt32() );
             axSigPlus1.LCDWriteBitmap(0, 2, 70, 110, 100, 10, next_clear.ToInt32() );
 
