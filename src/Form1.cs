@@ -24,6 +24,9 @@ namespace sigplus_csharp_lcd43_demo
       IntPtr prescnums;
       string strSig;
       private System.ComponentModel.IContainer components = null;
+
+      [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+      static extern bool DeleteObject( IntPtr hObject );
       
       protected override void Dispose( bool disposing )
       {
@@ -114,7 +117,10 @@ namespace sigplus_csharp_lcd43_demo
          Bitmap B6 = new Bitmap( Path.Combine( Application.StartupPath, "topazlogo.bmp" ) );
          Bitmap B7 = new Bitmap( Path.Combine( Application.StartupPath, "prescnums.bmp" ) );
 
-         // Handles are kept in fields because the pen-down handler redraws these images later.
+         // Handles are kept in fields because the pen-down handler redraws these images later; those
+         // of an earlier Start are deleted here.
+         foreach( IntPtr old in new IntPtr[] { screen2, prescription, checkboxes, next_clear, check, topazlogo, prescnums } )
+            DeleteObject( old );
          screen2 = B1.GetHbitmap();
          prescription = B2.GetHbitmap();
          checkboxes = B3.GetHbitmap();
