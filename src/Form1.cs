@@ -145,23 +145,20 @@ namespace sigplus_csharp_lcd43_demo
       /// </summary>
       private void axSigPlus1_PenDown(object sender, System.EventArgs e)
       {
-         bool hotspot = 0 < axSigPlus1.KeyPadQueryHotSpot(0);
-         if( hotspot )
+         if( axSigPlus1.KeyPadQueryHotSpot(0) > 0 )
          {
             axSigPlus1.ClearSigWindow(1);
             axSigPlus1.ClearTablet();
             axSigPlus1.LCDWriteBitmap(0, 3, 12, 65, 14, 13, check.ToInt32() );
          }
-         hotspot = 0 < axSigPlus1.KeyPadQueryHotSpot(1);
-         if( hotspot )
+         if( axSigPlus1.KeyPadQueryHotSpot(1) > 0 )
          {
             axSigPlus1.ClearSigWindow(1);
             axSigPlus1.ClearTablet();
             axSigPlus1.LCDWriteBitmap(0, 3, 12, 88, 14, 13, check.ToInt32() );
          }
          // Next switches to signing: the checkbox hotspots are replaced by yes, clear and done.
-         hotspot = 0 < axSigPlus1.KeyPadQueryHotSpot(2);
-         if( hotspot )
+         if( axSigPlus1.KeyPadQueryHotSpot(2) > 0 )
          {
             // erase the signature in case it's not already been cleared
             axSigPlus1.ClearSigWindow(1);
@@ -182,8 +179,7 @@ namespace sigplus_csharp_lcd43_demo
             axSigPlus1.SetSigWindow(1, 0, 68, 240, 60);
          }
 
-         hotspot = 0 < axSigPlus1.KeyPadQueryHotSpot(3);
-         if( hotspot )
+         if( axSigPlus1.KeyPadQueryHotSpot(3) > 0 )
          {
             axSigPlus1.ClearSigWindow( 1 );
             axSigPlus1.ClearTablet();
@@ -191,8 +187,7 @@ namespace sigplus_csharp_lcd43_demo
             axSigPlus1.LCDWriteBitmap( 0, 2, 10, 64, 130, 40, checkboxes.ToInt32() );
             axSigPlus1.LCDRefresh( 1, 132, 110, 40, 15 );
          }
-         hotspot = 0 < axSigPlus1.KeyPadQueryHotSpot(4);
-         if( hotspot )
+         if( axSigPlus1.KeyPadQueryHotSpot(4) > 0 )
          {
             axSigPlus1.ClearSigWindow( 1 );
             axSigPlus1.ClearTablet();
@@ -215,16 +210,14 @@ namespace sigplus_csharp_lcd43_demo
             axSigPlus1.SetSigWindow(1, 0, 0, 1, 1);
 
          }
-         hotspot = 0 < axSigPlus1.KeyPadQueryHotSpot(5);
-         if( hotspot )
+         if( axSigPlus1.KeyPadQueryHotSpot(5) > 0 )
          {
             axSigPlus1.ClearSigWindow( 1 );
             axSigPlus1.ClearTablet();
             axSigPlus1.LCDRefresh( 1, 106, 52, 40, 16);
             axSigPlus1.LCDRefresh( 2, 0,0,240,128 );
          }
-         hotspot = 0 < axSigPlus1.KeyPadQueryHotSpot(6);
-         if( hotspot )
+         if( axSigPlus1.KeyPadQueryHotSpot(6) > 0 )
          {
             axSigPlus1.ClearSigWindow( 1 );
             axSigPlus1.LCDRefresh( 1, 186, 53, 35, 15);
@@ -232,8 +225,7 @@ namespace sigplus_csharp_lcd43_demo
             axSigPlus1.LCDRefresh(0,0,0,240,128); // clear entire screen (the OK button should be gone now)
 
             // The point count decides between keeping the signature and asking the signer to sign.
-            hotspot = 0 < axSigPlus1.NumberOfTabletPoints();
-            if( hotspot ) // had signature data
+            if( axSigPlus1.NumberOfTabletPoints() > 0 ) // had signature data
             {
                // 1. cache the signature
                strSig = axSigPlus1.SigString;
